@@ -49,25 +49,25 @@ namespace PELSANIA.WAPRO.WAPROStart
             // i ładujemy formatkę właściwą aplikacji
             using (new Mutex(true, "WAPRO START", out newInstance))
             {
-                // The mutex is released as soon as this block ends, so only one instance can check
-                // arguments at a time. newInstance records whether another process already held
-                // "WAPRO START" at that moment.
+                // The mutex is held until Main returns, so a second instance started meanwhile
+                // gets newInstance false. newInstance records whether another process already
+                // held "WAPRO START".
                 SprawdzCzyTrybWO();
-            }
-            if (TrybWO)
-            {
-                // The WO launch runs whether or not another instance is running. Only the main
-                // window below depends on newInstance.
-                UruchomAplikacjeWO();
-            }
-            // PokazujOknoWaproStart is false after a successful launch or a blocking message. When
-            // the WO path is missing or WO mode was not set, it stays true and the main window
-            // opens instead.
-            if (newInstance && PokazujOknoWaproStart)
-            {
-                Application.EnableVisualStyles();
-                Application.SetCompatibleTextRenderingDefault(false);
-                Application.Run(new Form1());
+                if (TrybWO)
+                {
+                    // The WO launch runs whether or not another instance is running. Only the main
+                    // window below depends on newInstance.
+                    UruchomAplikacjeWO();
+                }
+                // PokazujOknoWaproStart is false after a successful launch or a blocking message. When
+                // the WO path is missing or WO mode was not set, it stays true and the main window
+                // opens instead.
+                if (newInstance && PokazujOknoWaproStart)
+                {
+                    Application.EnableVisualStyles();
+                    Application.SetCompatibleTextRenderingDefault(false);
+                    Application.Run(new Form1());
+                }
             }
         }
 
