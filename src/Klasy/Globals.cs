@@ -1,0 +1,9 @@
+namespace PELSANIA.WAPRO.WAPROStart.Klasy
+{
+    /// <summary>
+    /// Dane globalne aplikacji
+    /// </summary>
+    public class Globals
+    {
+    }
+}
