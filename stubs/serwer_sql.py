@@ -32,15 +32,15 @@ def odczytaj_rpc(dane):
         p += 2 + 2 * dane[p]
         typ, p = dane[p], p + 1
         if typ == 0xE7:
-            dlugosc = struct.unpack_from('<H', dane, p + 7)[0]
-            p += 9
+            dlugosc, p = struct.unpack_from('<H', dane, p + 7)[0], p + 9
             wartosc = None if dlugosc == 0xFFFF else dane[p:p + dlugosc].decode('utf-16-le')
+            p += 0 if wartosc is None else dlugosc
         elif typ == 0x26:
             dlugosc, p = dane[p + 1], p + 2
             wartosc = int.from_bytes(dane[p:p + dlugosc], 'little', signed=True) if dlugosc else None
+            p += dlugosc
         else:
             raise sqlite3.NotSupportedError('typ parametru 0x%02X' % typ)
-        p += dlugosc % 0xFFFF
         wartosci.append((nazwa, wartosc))
     return wartosci[0][1], {nazwa[1:]: wartosc for nazwa, wartosc in wartosci[2:]}
 
