@@ -158,8 +158,9 @@ namespace PELSANIA.WAPRO.WAPROStart
             {
                 // Joining a base ending in a backslash with a subfolder starting with one gives a
                 // doubled separator. This collapses it, for example "C:\WAPRO\\Mag" becomes
-                // "C:\WAPRO\Mag".
-                SciezkaAplikacjiWO = SciezkaAplikacjiWO.Replace(@"\\", @"\");
+                // "C:\WAPRO\Mag". The first character is kept, so a network path "\\serwer\..."
+                // keeps its leading double backslash.
+                SciezkaAplikacjiWO = SciezkaAplikacjiWO.Substring(0, 1) + SciezkaAplikacjiWO.Substring(1).Replace(@"\\", @"\");
             }
         }
 

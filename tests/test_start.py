@@ -96,9 +96,10 @@ def test_komunikat_uzytkownika(start, baza, tmp_path, blokuj):
     assert (zdarzenie in dziennik(tmp_path)) == blokuj
 
 
-def test_brak_pliku_modulu_zapisuje_zdarzenie_i_otwiera_okno_glowne(start, baza, tmp_path):
+@pytest.mark.parametrize('folder', ['{}\\', '\\\\SERWER\\app\\'])
+def test_brak_pliku_modulu_zapisuje_zdarzenie_i_otwiera_okno_glowne(start, baza, tmp_path, folder):
     polaczenie, sql = baza
-    polaczenie.execute('INSERT INTO Serwery VALUES (?, ?)', ('SERWER1', f'{tmp_path}\\'))
+    polaczenie.execute('INSERT INTO Serwery VALUES (?, ?)', ('SERWER1', folder.format(tmp_path)))
     start('WO', 'mag', sql=sql)
     okno('WAPRO START')
-    assert f'Podana ścieżka pliku nie istnieje:\n{tmp_path}\\Mag\\Mag.exe' in dziennik(tmp_path)
+    assert f'Podana ścieżka pliku nie istnieje:\n{folder.format(tmp_path)}Mag\\Mag.exe' in dziennik(tmp_path)
