@@ -119,7 +119,7 @@ namespace PELSANIA.WAPRO.WAPROStart
                     switch (arg.ToLower())
                     {
                         case "analizy":
-                            SciezkaAplikacjiWO = $@"{Utils.ZwrocSicezkeDoCommonFiles()}\WAPRO{AppInfo.SubFolderExe(AppInfo.KodProgramu.Analizy)}";
+                            SciezkaAplikacjiWO = $@"{Utils.ZwrocSciezkeDoCommonFiles()}\WAPRO{AppInfo.SubFolderExe(AppInfo.KodProgramu.Analizy)}";
                             break;
                         case "aukcje":
                             SciezkaAplikacjiWO += AppInfo.SubFolderExe(AppInfo.KodProgramu.Aukcje);
@@ -137,7 +137,7 @@ namespace PELSANIA.WAPRO.WAPROStart
                             SciezkaAplikacjiWO += AppInfo.SubFolderExe(AppInfo.KodProgramu.Gang);
                             break;
                         case "jpk":
-                            SciezkaAplikacjiWO = $@"{Utils.ZwrocSicezkeDoCommonFiles()}\WAPRO{AppInfo.SubFolderExe(AppInfo.KodProgramu.Jpk)}";
+                            SciezkaAplikacjiWO = $@"{Utils.ZwrocSciezkeDoCommonFiles()}\WAPRO{AppInfo.SubFolderExe(AppInfo.KodProgramu.Jpk)}";
                             break;
                         case "kaper":
                             SciezkaAplikacjiWO += AppInfo.SubFolderExe(AppInfo.KodProgramu.Kaper);

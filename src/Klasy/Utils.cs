@@ -20,7 +20,7 @@ namespace PELSANIA.WAPRO.WAPROStart.Klasy
         /// <summary>
         /// Folder Common Files programów 32-bitowych
         /// </summary>
-        public string ZwrocSicezkeDoCommonFiles()
+        public string ZwrocSciezkeDoCommonFiles()
         {
             return Environment.GetEnvironmentVariable("CommonProgramFiles(x86)");
         }
