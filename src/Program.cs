@@ -42,12 +42,10 @@ namespace PELSANIA.WAPRO.WAPROStart
             Utils = new Utils();
             SqlLogic = null;
             AppInfo = new AppInfo();
-            var newInstance = false;
-            Environment.GetCommandLineArgs();
             PokazujOknoWaproStart = true;
             // sprawdzamy czy aplikacja jest uruchomiona - w razie potrzeby nie usatrtujemy kolejnej instancji na komputerze 
             // i ładujemy formatkę właściwą aplikacji
-            using (new Mutex(true, "WAPRO START", out newInstance))
+            using (new Mutex(true, "WAPRO START", out var newInstance))
             {
                 // The mutex is held until Main returns, so a second instance started meanwhile
                 // gets newInstance false. newInstance records whether another process already
