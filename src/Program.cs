@@ -91,12 +91,12 @@ namespace PELSANIA.WAPRO.WAPROStart
                     // main window.
                     if (String.IsNullOrEmpty(nazwaServeraExeConfig))
                     {
-                        HandleException.SaveToEventLog($"Nazwa serwera w pliku konfiguracyjnym XML jest pusta", EventLogEntryType.Information);
+                        HandleException.SaveToEventLog("Nazwa serwera w pliku konfiguracyjnym XML jest pusta", EventLogEntryType.Information);
                         return;
                     }
                     if (String.IsNullOrEmpty(nazwaServeraSql))
                     {
-                        HandleException.SaveToEventLog($"Nazwa serwera w pliku konfiguracyjnym XML jest pusta", EventLogEntryType.Information);
+                        HandleException.SaveToEventLog("Nazwa serwera w pliku konfiguracyjnym XML jest pusta", EventLogEntryType.Information);
                         return;
                     }
                     TrybWO = true;
